@@ -3,6 +3,8 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
+[assembly: WebResource("ComposantsJavascript.ModuleIncorpore.js", "text/javascript")]
+
 namespace ComposantsJavaScript
 {
     [AspNetHostingPermission(SecurityAction.Demand,Level = AspNetHostingPermissionLevel.Minimal)]

@@ -104,8 +104,14 @@ namespace aspnet20_cs_outils
 
 		protected double MaxValue
 		{
-			get { return maxValue; }
-			set { maxValue = value; }
+			get 
+			{
+				if (ViewState["MaxValue"] != null)
+					return (double)ViewState["MaxValue"];
+				else
+					return 0;
+			}
+			set { ViewState["MaxValue"] = value; }
 		}
 		#endregion
 

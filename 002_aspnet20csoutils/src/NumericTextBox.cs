@@ -20,6 +20,7 @@ namespace aspnet20_cs_outils
         protected override void OnInit(EventArgs e)
         {
             base.OnInit(e);
+            Page.RegisterRequiresControlState(this);
             this.TextChanged += new EventHandler(NumericTextBox_TextChanged);
         }
 
