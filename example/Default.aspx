@@ -18,10 +18,7 @@
 			ChartControl1.Names = new string[] { "Nord", "Sud", "Est", "Ouest" };
 			NumericTextBox1.DisplayNegativeInRed = true;
 		}
-		// PictureBrowser ne construit ses images qu'au premier DataBind d'une requête :
-		// sur ses propres postbacks, c'est le gestionnaire OnNext / OnPrevious qui lie.
-		if (Request.Form["__EVENTTARGET"] != PictureBrowser1.UniqueID)
-			Lier();
+		Lier();
 	}
 
 	// Table des images : colonnes name et src (images SVG en ligne).

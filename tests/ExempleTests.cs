@@ -39,7 +39,7 @@ namespace Composants.Tests
         private Bitmap Graphique(string page)
         {
             string type;
-            byte[] png = site.GetOctets(Extrait(page, "<img width=\"400\" height=\"200\" src=\"(get_image\\.aspx\\?name=image_\\d+)\""), out type);
+            byte[] png = site.GetOctets(Extrait(page, "<img width=\"400\" height=\"200\" src=\"(get_image\\.aspx\\?name=image_\\w+)\""), out type);
             Assert.Equal("image/png", type);
             return new Bitmap(new MemoryStream(png));
         }
@@ -53,6 +53,25 @@ namespace Composants.Tests
             return n;
         }
 
+        private static int DerniereColonne(Bitmap image, Color couleur)
+        {
+            for (int x = image.Width - 1; x >= 0; x--)
+                for (int y = 0; y < image.Height; y++)
+                    if (image.GetPixel(x, y).ToArgb() == couleur.ToArgb())
+                        return x;
+            return -1;
+        }
+
+        private static bool GraduationsLisibles(Bitmap image)
+        {
+            // Les valeurs de l'axe vertical sont écrites à gauche des repères (x < 13).
+            for (int x = 0; x < 13; x++)
+                for (int y = 0; y < image.Height; y++)
+                    if (image.GetPixel(x, y).GetBrightness() < 0.5f)
+                        return true;
+            return false;
+        }
+
         [Fact]
         public void ChartControl_garde_son_echelle_apres_un_postback_et_refuse_un_nom_inconnu()
         {
@@ -64,6 +83,11 @@ namespace Composants.Tests
                 // La plus haute barre (47, bleue) monte presque en haut et garde sa largeur.
                 Assert.True(PixelsBleus(image, 25) > 20);
                 Assert.True(PixelsBleus(image, 150) > 20);
+                // Faces supérieure (bleu foncé) et latérale (bleu clair) collées au bord droit de la barre.
+                int droite = DerniereColonne(image, Color.Blue);
+                Assert.InRange(DerniereColonne(image, Color.DarkBlue) - droite, 1, 8);
+                Assert.InRange(DerniereColonne(image, Color.LightBlue) - droite, 1, 8);
+                Assert.True(GraduationsLisibles(image));
             }
 
             WebException e = Assert.Throws<WebException>(() => site.Get("get_image.aspx?name=inconnu"));

@@ -168,7 +168,7 @@ namespace aspnet20_cs_outils
 			{
 				map_graphics.DrawLine(Pens.Black, new Point((int)(espace_horiz - 3), (int)((PixelHeight - repere_maxi * ecart_virtual_vert - espace_vert))),
 												new Point((int)(espace_horiz + 3), (int)((PixelHeight - repere_maxi * ecart_virtual_vert - espace_vert))));
-				map_graphics.DrawString(repere_maxi.ToString(), letter_font, Brushes.Beige, new Point(5, (int)(PixelHeight - repere_maxi * ecart_virtual_vert - espace_vert)));
+				map_graphics.DrawString(repere_maxi.ToString(), letter_font, Brushes.Black, new Point(5, (int)(PixelHeight - repere_maxi * ecart_virtual_vert - espace_vert)));
 			}
 
 
@@ -195,10 +195,10 @@ namespace aspnet20_cs_outils
 				double xDest01 = xOrigin + width;
 				double yDest01 = yOrigin;
 
-				double xDest02 = xDest01 + thickness * Math.Cos(alpha);
+				double xDest02 = xOrigin + thickness * Math.Cos(alpha);
 				double yDest02 = yDest01 + thickness * Math.Sin(alpha);
 
-				double xDest03 = xDest01 + width + thickness * Math.Cos(alpha);
+				double xDest03 = xDest01 + thickness * Math.Cos(alpha);
 				double yDest03 = yDest01 + thickness * Math.Sin(alpha);
 
 				int origin_x = (int)(espace_horiz + xOrigin);
@@ -242,11 +242,14 @@ namespace aspnet20_cs_outils
 			// Affichage du titre
 			Font title_font = new Font("Arial", 12f, FontStyle.Bold);
 			map_graphics.DrawString(ChartName, title_font, Brushes.Black, new Point ((int)largeur / 2, 10));
+			map_graphics.Dispose();
+			letter_font.Dispose();
+			title_font.Dispose();
 
 
 			// mise en cache de l'image
 			long ticks = DateTime.Now.Ticks;
-			string image_name = string.Format("image_{0}", ticks);
+			string image_name = string.Format("image_{0}_{1}", ticks, Guid.NewGuid().ToString("N"));
 			HttpContext.Current.Cache.Add(image_name, map_buffer , null, DateTime.Now.AddSeconds(10), TimeSpan.Zero, System.Web.Caching.CacheItemPriority.Normal, null);
 
 

@@ -231,6 +231,7 @@ namespace aspnet20_cs_outils
 			// CurrentPictureIndex setter clamps against it.
 			PictureCount = DataSource.Rows.Count;
 
+			ChildControlsCreated = false;
 			EnsureChildControls();
 			base.DataBind();
 		}
