@@ -9,10 +9,10 @@ RACINE="$(dirname "$SITE")"
 PORT="${1:-${PORT:-8080}}"
 FCGI_PORT="${FCGI_PORT:-$((PORT + 1))}"
 
-for projet in 001_ComposantsJavaScript/ComposantsJavaScript.csproj 002_aspnet20csoutils/aspnet20_cs_outils.csproj; do
+for projet in ComposantsJavaScript/ComposantsJavaScript.csproj aspnet20_cs_outils/aspnet20_cs_outils.csproj; do
   dotnet build "$RACINE/$projet" -c Release -nologo -v q -o "$SITE/bin" >&2
 done
-cp "$RACINE/002_aspnet20csoutils/get_image.aspx" "$SITE/"
+cp "$RACINE/aspnet20_cs_outils/get_image.aspx" "$SITE/"
 
 TMP="$(mktemp -d)"
 sed -e "s#@TMP@#$TMP#g" -e "s#@SITE@#$SITE#g" -e "s#@PORT@#$PORT#g" -e "s#@FCGI_PORT@#$FCGI_PORT#g" \

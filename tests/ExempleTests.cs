@@ -33,7 +33,7 @@ namespace Composants.Tests
             byte[] script = site.GetOctets(url.Replace("&amp;", "&"), out type);
 
             Assert.StartsWith("text/javascript", type);
-            Assert.Equal(File.ReadAllBytes(Path.Combine(site.Racine, "001_ComposantsJavaScript/src/ModuleIncorpore.js")), script);
+            Assert.Equal(File.ReadAllBytes(Path.Combine(site.Racine, "ComposantsJavaScript/ModuleIncorpore.js")), script);
         }
 
         private Bitmap Graphique(string page)
