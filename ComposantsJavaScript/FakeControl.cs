@@ -23,10 +23,8 @@ namespace ComposantsJavaScript
         {
             // The resource name must match the embedded manifest name and a WebResource attribute,
             // with case as written.
-            string ref1 = this.Page.ClientScript.GetWebResourceUrl(GetType(),
+            return this.Page.ClientScript.GetWebResourceUrl(GetType(),
                 "ComposantsJavascript.ModuleIncorpore.js");
-
-            return ref1;
         }
     }
 }

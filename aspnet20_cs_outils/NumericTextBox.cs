@@ -30,7 +30,7 @@ namespace aspnet20_cs_outils
             {
                 // The parsed value is discarded; only the failure matters, because it resets Text
                 // to "0".
-                double d = double.Parse(this.Text);
+                double.Parse(this.Text);
             }
             catch
             {
