@@ -14,10 +14,6 @@ namespace aspnet20_cs_outils
 	[ DefaultProperty("Text"), ToolboxData("<{0}:ChartControl runat=server></{0}:ChartControl>") ]
 	public class ChartControl : WebControl
 	{
-		#region Variables Membres
-		protected double maxValue;
-		#endregion
-
 		#region Propriétés
 
 		/// <summary>
@@ -58,10 +54,7 @@ namespace aspnet20_cs_outils
 				if (ViewState["Values"] != null)
 					return (double[])ViewState["Values"]; 
 				else 
-				{
-					double[] v = new double[1];
-					return v;
-				}
+					return new double[1];
 			}
 			set { 
 				ViewState["Values"] = value;
@@ -139,14 +132,13 @@ namespace aspnet20_cs_outils
 			if (max.ToString().Length * 8 > espace_horiz) espace_horiz = max.ToString().Length * 8;
 			int nb_values = Values.Length;
 
-			double ecart_virtual_horiz = (largeur - 2 * espace_horiz) / nb_values;
 			// Pixels per unit of value. When MaxValue is 0 this is infinite or NaN and the bars
 			// cannot be drawn at a sane height.
 			double ecart_virtual_vert = (PixelHeight - 2 * espace_vert) / MaxValue;
 
 			// Each bar takes a third of the width per slot. For example, 484 pixels and 4 values
 			// give bars about 40.3 pixels wide with gaps of about 80.7.
-			double width = largeur / (double)(3 * nb_values);
+			double width = largeur / (3 * nb_values);
 			double ecart_horiz = (largeur - nb_values * width) / nb_values;
 
 			// Axes
@@ -155,7 +147,7 @@ namespace aspnet20_cs_outils
 											new Point((int)largeur, (int)(PixelHeight - espace_vert)));
 			// vert.
 			map_graphics.DrawLine(Pens.Black, new Point((int)espace_horiz, (int)(PixelHeight - espace_vert)),
-											new Point((int)espace_horiz, PixelHeight - PixelHeight));
+											new Point((int)espace_horiz, 0));
 
 			Font letter_font = new Font("Arial", 10f);
 
@@ -173,9 +165,9 @@ namespace aspnet20_cs_outils
 
 
 			// histogrammes
-			Brush[] colors01 = {Brushes.Red, Brushes.Blue, Brushes.Green, Brushes.Violet, Brushes.Orange, Brushes.Yellow, Brushes.Tomato}; 
-			Brush[] colors02 = {Brushes.Orange, Brushes.LightBlue, Brushes.LightGreen, Brushes.LightSteelBlue, Brushes.Coral, Brushes.Lime, Brushes.Pink}; 
-			Brush[] colors03 = {Brushes.DarkRed, Brushes.DarkBlue, Brushes.DarkGreen, Brushes.DarkViolet, Brushes.DarkOrange, Brushes.Orange, Brushes.Red}; 
+			Brush[] front_colors = {Brushes.Red, Brushes.Blue, Brushes.Green, Brushes.Violet, Brushes.Orange, Brushes.Yellow, Brushes.Tomato}; 
+			Brush[] side_colors = {Brushes.Orange, Brushes.LightBlue, Brushes.LightGreen, Brushes.LightSteelBlue, Brushes.Coral, Brushes.Lime, Brushes.Pink}; 
+			Brush[] top_colors = {Brushes.DarkRed, Brushes.DarkBlue, Brushes.DarkGreen, Brushes.DarkViolet, Brushes.DarkOrange, Brushes.Orange, Brushes.Red}; 
 
 			// epaisseur des barres en 3D
 			double thickness = 0.15 * width;
@@ -186,7 +178,7 @@ namespace aspnet20_cs_outils
 			{
 				double x = espace_horiz + value * (ecart_horiz + width);
 				double y = PixelHeight - (Values[value] * ecart_virtual_vert + espace_vert);
-				map_graphics.FillRectangle(colors01[value % colors01.Length], (float)x, (float)y, (float)width, (float)(Values[value] * ecart_virtual_vert));
+				map_graphics.FillRectangle(front_colors[value % front_colors.Length], (float)x, (float)y, (float)width, (float)(Values[value] * ecart_virtual_vert));
 
 				// Faces supérieure et latérale
 				double xOrigin = value * (ecart_horiz + width);
@@ -215,7 +207,7 @@ namespace aspnet20_cs_outils
 
 				// Top face: a parallelogram from the bar's top edge, shifted by thickness at 45
 				// degrees.
-				map_graphics.FillPolygon(colors03[value % colors03.Length], 
+				map_graphics.FillPolygon(top_colors[value % top_colors.Length], 
 					new Point[] {new Point(origin_x, origin_y), 
 						new Point(dest_x, dest_y), 
 						new Point(dest_x3, dest_y3), 
@@ -229,7 +221,7 @@ namespace aspnet20_cs_outils
 				// Values, or Names[value] throws below.
 				dest_y2 = dest_y3 + (int)(Values[value] * ecart_virtual_vert);
 
-				map_graphics.FillPolygon(colors02[value % colors02.Length], 
+				map_graphics.FillPolygon(side_colors[value % side_colors.Length], 
 					new Point[] {new Point(dest_x, dest_y), 
 									new Point(dest_x3, dest_y3),
 									new Point(dest_x2, dest_y2),
